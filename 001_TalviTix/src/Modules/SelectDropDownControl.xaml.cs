@@ -1,5 +1,4 @@
 using TalviTix.Core.ViewModels.Domain;
-using TalviTix.Core.ViewModels.Lookups;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

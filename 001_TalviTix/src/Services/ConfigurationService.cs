@@ -1,4 +1,3 @@
-using TalviTix.Core.Common;
 using Xamarin.Forms;
 
 namespace TalviTix.Services

@@ -1,7 +1,6 @@
 using IdentityModel.Client;
 using Newtonsoft.Json;
 using Prism.Events;
-using TalviTix.Core.Common;
 using TalviTix.Core.Interfaces;
 using TalviTix.Infrastructure.Interfaces.Services;
 using TalviTix.Infrastructure.Models.Responses;

@@ -1,8 +1,8 @@
 using FFImageLoading.Forms;
 using TalviTix.Controls;
 using TalviTix.Extensions;
-using TalviTix.ViewModels;
 using System;
+using System.Text.RegularExpressions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -11,9 +11,105 @@ namespace TalviTix.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SignUpPage : ContentPage
     {
+        private Label FirstNameLabel, LastNameLabel, EmailLabel, PhoneNumberLabel, PasswordLabel, ConfirmPasswordLabel;
+        private BoxView BoxViewName, LastNameBoxView, EmailBoxView, PhoneBoxView, PasswordBoxView, ConfirmPasswordBoxView;
+        private Label MessageEmail, MessagePasswordVerification, MessageLowerCase, MessageUpperCase, MessageNumber,
+                      MessageSpecialCharacter, MessageMinimumCharacters, MessagePassword;
+        private Button SignUpButton, SignUpButtonDisable;
+
+        public string FirstName { get; set; }
+        public string LastName { get; set; }
+        public string Email { get; set; }
+        public string PhoneNumber { get; set; }
+        public string Password { get; set; }
+        public string ConfirmPassword { get; set; }
+
+        public Color WarningColor = Color.Red;
+        public Color InitColor = Color.Gray;
+
+        public Regex RegexEmail { get; set; } = new Regex("^([\\w\\.\\-]+)@([\\w\\-]+)((\\.(\\w){2,})+)$");
+        public Regex RegexUpperSpecialCharacter { get; set; } = new Regex("(?=.*[][\\\\¡'\"!@#$%&*¿/(?,;:<>)_+=|.^}{-])");
+        public Regex RegexUpperCaseLetter { get; set; } = new Regex("(?=.*[A-Z])");
+        public Regex RegexLowerCaseLetter { get; set; } = new Regex("(?=.*[a-z])");
+        public Regex RegexNumber { get; set; } = new Regex("(?=.*[0-9])");
+
         public SignUpPage()
         {
             InitializeComponent();
+        }
+
+        void FirstName_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            FirstName = e.NewTextValue;
+            MarkEmpty(FirstNameLabel, BoxViewName, FirstName);
+            ValidateFields();
+        }
+
+        void LastName_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            LastName = e.NewTextValue;
+            MarkEmpty(LastNameLabel, LastNameBoxView, LastName);
+            ValidateFields();
+        }
+
+        void Email_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            Email = e.NewTextValue;
+            MarkEmpty(EmailLabel, EmailBoxView, Email);
+            MessageEmail.IsVisible = !RegexEmail.IsMatch(Email ?? "");
+            ValidateFields();
+        }
+
+        void PhoneNumber_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            PhoneNumber = e.NewTextValue;
+            MarkEmpty(PhoneNumberLabel, PhoneBoxView, PhoneNumber);
+            ValidateFields();
+        }
+
+        void Password_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            Password = e.NewTextValue ?? "";
+            MarkEmpty(PasswordLabel, PasswordBoxView, Password);
+            // The general hint gives way to the rules that the typed password still breaks.
+            MessagePasswordVerification.IsVisible = false;
+            MessageMinimumCharacters.IsVisible = Password.Length < 6 || Password.Length > 32;
+            MessageSpecialCharacter.IsVisible = !RegexUpperSpecialCharacter.IsMatch(Password);
+            MessageUpperCase.IsVisible = !RegexUpperCaseLetter.IsMatch(Password);
+            MessageLowerCase.IsVisible = !RegexLowerCaseLetter.IsMatch(Password);
+            MessageNumber.IsVisible = !RegexNumber.IsMatch(Password);
+            ValidateFields();
+        }
+
+        void ConfirmPassword_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            ConfirmPassword = e.NewTextValue;
+            MarkEmpty(ConfirmPasswordLabel, ConfirmPasswordBoxView, ConfirmPassword);
+            ValidateFields();
+        }
+
+        void MarkEmpty(Label label, BoxView line, string text)
+        {
+            label.TextColor = line.Color = string.IsNullOrEmpty(text) ? WarningColor : InitColor;
+        }
+
+        /// <summary>
+        /// Shows the real sign-up button in place of the grey one once every field passes its
+        /// check, and the grey one again as soon as one fails.
+        /// </summary>
+        void ValidateFields()
+        {
+            var passwordsMatch = string.Equals(Password ?? "", ConfirmPassword ?? "");
+            MessagePassword.IsVisible = ConfirmPassword != null && !passwordsMatch;
+            if (ConfirmPassword != null)
+                ConfirmPasswordLabel.TextColor = ConfirmPasswordBoxView.Color = passwordsMatch && ConfirmPassword != "" ? InitColor : WarningColor;
+
+            var valid = !string.IsNullOrEmpty(FirstName) && !string.IsNullOrEmpty(LastName) && !string.IsNullOrEmpty(PhoneNumber) &&
+                        !MessageEmail.IsVisible && Email != null &&
+                        !string.IsNullOrEmpty(Password) && !MessageMinimumCharacters.IsVisible && !MessageSpecialCharacter.IsVisible &&
+                        !MessageUpperCase.IsVisible && !MessageLowerCase.IsVisible && !MessageNumber.IsVisible && passwordsMatch;
+            SignUpButton.IsVisible = valid;
+            SignUpButtonDisable.IsVisible = !valid;
         }
 
         /// <summary>

@@ -1,4 +1,3 @@
-using Prism.Common;
 using Prism.Navigation;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;

@@ -6,7 +6,6 @@ using TalviTix.Core.Events;
 using TalviTix.Core.Helpers;
 using TalviTix.Core.Interfaces;
 using TalviTix.Core.ViewModels.Domain;
-using TalviTix.Infrastructure.Helpers;
 using TalviTix.Infrastructure.Interfaces.Repositories;
 using TalviTix.Infrastructure.Interfaces.Services;
 using System;

@@ -1,0 +1,92 @@
+// Stand-in for Prism.Forms' application base: builds the container, registers Prism's own
+// services and the application's types, wires the view-model locator and creates pages for
+// navigation, each with its own navigation service.
+using System;
+using Prism.Events;
+using Prism.Ioc;
+using Prism.Mvvm;
+using Prism.Navigation;
+using Prism.Services;
+using Xamarin.Forms;
+
+namespace Prism
+{
+    public interface IPlatformInitializer
+    {
+        void RegisterTypes(IContainerRegistry containerRegistry);
+    }
+
+    public abstract class PrismApplicationBase : Application
+    {
+        readonly IPlatformInitializer platformInitializer;
+        PageNavigationService pendingNavigationService;
+
+        protected PrismApplicationBase(IPlatformInitializer platformInitializer = null)
+        {
+            this.platformInitializer = platformInitializer;
+            InitializeInternal();
+        }
+
+        public IContainerProvider Container { get; private set; }
+
+        protected INavigationService NavigationService { get; set; }
+
+        void InitializeInternal()
+        {
+            var container = CreateContainerExtension();
+            Container = container;
+            container.RegisterInstance(typeof(IContainerProvider), container);
+            container.RegisterSingleton(typeof(IEventAggregator), typeof(EventAggregator));
+            container.RegisterSingleton(typeof(IPageDialogService), typeof(PageDialogService));
+            container.RegisterSingleton(typeof(Services.Dialogs.IDialogService), typeof(Services.Dialogs.DialogService));
+            container.RegisterFactory(typeof(INavigationService), GetNavigationService);
+            platformInitializer?.RegisterTypes(container);
+            RegisterTypes(container);
+            ViewModelLocationProvider.SetDefaultViewModelFactory((view, type) =>
+            {
+                var navigationService = pendingNavigationService ?? CreateNavigationService();
+                pendingNavigationService = null;
+                navigationService.Page = view as Page;
+                return ResolveWith(navigationService, type);
+            });
+            NavigationService = CreateNavigationService();
+            OnInitialized();
+        }
+
+        PageNavigationService CreateNavigationService() => new PageNavigationService(CreatePage);
+
+        object ResolveWith(PageNavigationService navigationService, Type type)
+        {
+            var previous = CurrentNavigationService;
+            CurrentNavigationService = navigationService;
+            try { return Container.Resolve(type); }
+            finally { CurrentNavigationService = previous; }
+        }
+
+        /// <summary>
+        /// The navigation service handed to whatever the container builds for the page being
+        /// created; the application's own service otherwise.
+        /// </summary>
+        protected PageNavigationService CurrentNavigationService { get; private set; }
+
+        protected INavigationService GetNavigationService() => CurrentNavigationService ?? CreateNavigationService();
+
+        Page CreatePage(string name, PageNavigationService unused)
+        {
+            var navigationService = CreateNavigationService();
+            pendingNavigationService = navigationService;
+            var page = (Page)ResolveWith(navigationService, PageNavigationRegistry.GetPageType(name));
+            pendingNavigationService = null;
+            navigationService.Page = page;
+            if (page.BindingContext == null)
+                page.BindingContext = ViewModelLocationProvider.CreateViewModel(page);
+            return page;
+        }
+
+        protected abstract IContainerExtension CreateContainerExtension();
+
+        protected abstract void RegisterTypes(IContainerRegistry containerRegistry);
+
+        protected abstract void OnInitialized();
+    }
+}

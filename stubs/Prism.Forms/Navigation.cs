@@ -93,6 +93,21 @@ namespace Prism.Navigation
 
         public Page Page { get; set; }
 
+        static bool popping;
+
+        /// <summary>
+        /// A page the phone's back button removed (not this service): the same calls as GoBackAsync.
+        /// </summary>
+        public static void OnSystemBack(Page removed)
+        {
+            if (popping) return;
+            var parameters = Copy(null, NavigationMode.Back);
+            CallChain<INavigationAware>(removed, a => a.OnNavigatedFrom(parameters));
+            Destroy(removed);
+            var current = Application.Current.MainPage.Navigation.ModalStack.LastOrDefault() ?? Application.Current.MainPage;
+            CallChain<INavigationAware>(current, a => a.OnNavigatedTo(parameters));
+        }
+
         public async Task<INavigationResult> NavigateAsync(string name, INavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true)
         {
             try
@@ -144,6 +159,7 @@ namespace Prism.Navigation
                 var navigationPage = Page?.Parent as NavigationPage;
                 var modals = Application.Current.MainPage.Navigation.ModalStack;
                 Page removed;
+                popping = true;
                 if (useModalNavigation != true && navigationPage != null && navigationPage.Navigation.NavigationStack.Count > 1)
                 {
                     removed = navigationPage.CurrentPage;
@@ -161,6 +177,7 @@ namespace Prism.Navigation
                     return new NavigationResult { Exception = new InvalidOperationException("There is no page to go back to.") };
                 }
 
+                popping = false;
                 Destroy(removed);
                 var current = Application.Current.MainPage.Navigation.ModalStack.LastOrDefault() ?? Application.Current.MainPage;
                 CallChain<INavigationAware>(current, a => a.OnNavigatedTo(parameters));
@@ -169,6 +186,10 @@ namespace Prism.Navigation
             catch (Exception ex)
             {
                 return new NavigationResult { Exception = ex };
+            }
+            finally
+            {
+                popping = false;
             }
         }
 

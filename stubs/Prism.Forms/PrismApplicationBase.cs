@@ -50,6 +50,7 @@ namespace Prism
                 return ResolveWith(navigationService, type);
             });
             NavigationService = CreateNavigationService();
+            ModalPopped += (sender, e) => PageNavigationService.OnSystemBack(e.Modal);
             OnInitialized();
         }
 
@@ -80,6 +81,8 @@ namespace Prism
             navigationService.Page = page;
             if (page.BindingContext == null)
                 page.BindingContext = ViewModelLocationProvider.CreateViewModel(page);
+            if (page is NavigationPage navigationPage)
+                navigationPage.Popped += (sender, e) => PageNavigationService.OnSystemBack(e.Page);
             return page;
         }
 

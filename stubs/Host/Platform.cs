@@ -53,6 +53,7 @@ namespace TalviTix.Host
             {
                 if (queue.TryTake(out var action, 20))
                 {
+                    if (Environment.GetEnvironmentVariable("HOST_DEBUG") != null) Console.Error.WriteLine($"[loop] run, ops={operations}");
                     action();
                     quietSince = DateTime.UtcNow;
                     continue;
@@ -109,7 +110,7 @@ namespace TalviTix.Host
 
         public Task<System.IO.Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => new System.Net.Http.HttpClient().GetStreamAsync(uri);
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+        public IIsolatedStorageFile GetUserStoreForApplication() => new HostStorage();
 
         public void OpenUriAction(Uri uri) => Console.WriteLine($"(opened {uri})");
 
@@ -122,6 +123,30 @@ namespace TalviTix.Host
         public void QuitApplication() => Environment.Exit(0);
 
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(100, 20));
+    }
+
+    /// <summary>
+    /// The app's own storage (Forms keeps its image cache there): a folder in the temp folder.
+    /// </summary>
+    class HostStorage : IIsolatedStorageFile
+    {
+        static readonly string root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "talvitix-host-store");
+
+        static string Full(string path) => System.IO.Path.Combine(root, path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(System.IO.Directory.CreateDirectory(Full(path)));
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(System.IO.Directory.Exists(Full(path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(System.IO.File.Exists(Full(path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(System.IO.File.GetLastWriteTimeUtc(Full(path))));
+
+        public Task<System.IO.Stream> OpenFileAsync(string path, System.IO.FileMode mode, System.IO.FileAccess access) =>
+            Task.FromResult<System.IO.Stream>(System.IO.File.Open(Full(path), mode, access));
+
+        public Task<System.IO.Stream> OpenFileAsync(string path, System.IO.FileMode mode, System.IO.FileAccess access, System.IO.FileShare share) =>
+            Task.FromResult<System.IO.Stream>(System.IO.File.Open(Full(path), mode, access, share));
     }
 
     class HostSystemResources : ISystemResourcesProvider

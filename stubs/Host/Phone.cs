@@ -122,7 +122,7 @@ namespace TalviTix.Host
 
         void Walk(Element element)
         {
-            if (element is VisualElement visual && !visual.IsVisible) return;
+            if (element is VisualElement visual && (!visual.IsVisible || visual.HeightRequest == 0)) return;
             switch (element)
             {
                 case MasterDetailPage master:
@@ -171,6 +171,10 @@ namespace TalviTix.Host
                     return;
                 case CheckBox check:
                     Add($"CheckBox: [{(check.IsChecked ? "x" : " ")}]{(check.IsEnabled ? "" : " (disabled)")}", _ => { if (check.IsEnabled) check.IsChecked = !check.IsChecked; });
+                    return;
+                case StackLayout stack when stack.Children.Count > 1 && stack.Children.All(c => c is Label l && Tap(l) == null):
+                    var texts = stack.Children.Where(c => c.IsVisible).Select(c => Text((Label)c)).Where(t => !string.IsNullOrEmpty(t)).ToList();
+                    if (texts.Count > 0) Add(string.Join(": ", texts), null);
                     return;
                 case ActivityIndicator busy:
                     if (busy.IsRunning) Add("(busy)", null);

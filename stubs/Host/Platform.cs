@@ -53,7 +53,6 @@ namespace TalviTix.Host
             {
                 if (queue.TryTake(out var action, 20))
                 {
-                    if (Environment.GetEnvironmentVariable("HOST_DEBUG") != null) Console.Error.WriteLine($"[loop] run, ops={operations}");
                     action();
                     quietSince = DateTime.UtcNow;
                     continue;

@@ -1,0 +1,105 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Threading;
+using TalviTix.Host;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace TalviTix.Tests
+{
+    /// <summary>
+    /// The backend stand-in, started fresh on localhost:5080 (where the app's settings point) for
+    /// the test collection.
+    /// </summary>
+    public class ApiFixture : IDisposable
+    {
+        readonly Process api;
+
+        public ApiFixture()
+        {
+            if (Listening()) throw new InvalidOperationException("localhost:5080 is taken: stop the backend stand-in (bash run.sh stop) first.");
+            api = Process.Start(new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "TalviTix.Api.dll"))
+            {
+                WorkingDirectory = AppContext.BaseDirectory,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            });
+            for (int i = 0; i < 100 && !Listening(); i++) Thread.Sleep(100);
+        }
+
+        static bool Listening()
+        {
+            try { using (new TcpClient("127.0.0.1", 5080)) return true; }
+            catch (SocketException) { return false; }
+        }
+
+        public void Dispose()
+        {
+            api.Kill();
+            api.WaitForExit();
+        }
+    }
+
+    [CollectionDefinition("app")]
+    public class AppCollection : ICollectionFixture<ApiFixture>
+    {
+    }
+
+    /// <summary>
+    /// Drives the app through the phone stand-in, by the text of what the screen shows.
+    /// </summary>
+    public class Driver : IDisposable
+    {
+        public Phone Phone { get; }
+        public string DataFolder { get; }
+
+        public Driver(string dataFolder = null)
+        {
+            DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "talvitix-test-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("TALVITIX_DATA", DataFolder);
+            Phone = new Phone().Start();
+        }
+
+        public string Screen => Phone.Screen();
+
+        public Xamarin.Forms.Page Page => Phone.CurrentPage;
+
+        int Find(string text)
+        {
+            var index = Phone.Items.FindIndex(i => i.Act != null && i.Text.Contains(text));
+            Assert.True(index >= 0, $"'{text}' is not on the screen:\n{Screen}");
+            return index + 1;
+        }
+
+        public Driver Tap(string text, int skip = 0)
+        {
+            var matches = Phone.Items.Select((item, i) => (item, i)).Where(x => x.item.Act != null && x.item.Text.Contains(text)).ToList();
+            Assert.True(matches.Count > skip, $"'{text}' is not on the screen:\n{Screen}");
+            Assert.True(Phone.Do((matches[skip].i + 1).ToString()));
+            return this;
+        }
+
+        public Driver Type(string field, string text)
+        {
+            Assert.True(Phone.Do($"{Find(field)} {text}"));
+            return this;
+        }
+
+        public Driver Say(string command)
+        {
+            Assert.True(Phone.Do(command), $"'{command}' was not taken:\n{Screen}");
+            return this;
+        }
+
+        public Driver SignIn(string email = "alex@driver.example", string password = "Truck123!")
+        {
+            return Type("Entry [Email]", email).Type("Entry [Password]", password).Tap("Button: Sign in");
+        }
+
+        public void Dispose() => Phone.Stop();
+    }
+}

@@ -147,8 +147,6 @@ namespace Prism.Navigation
             }
             catch (Exception ex)
             {
-                System.Diagnostics.Debug.WriteLine($"Navigation to {name} failed: {ex}");
-                Console.Error.WriteLine($"DEBUG Navigation to {name} failed: {ex}");
                 return new NavigationResult { Exception = ex };
             }
         }

@@ -195,7 +195,7 @@ namespace TalviTix.Host
         static string ItemName(Picker picker, object item)
         {
             var label = new Label { BindingContext = item };
-            label.SetBinding(Label.TextProperty, picker.ItemDisplayBinding);
+            label.SetBinding(Label.TextProperty, ((Binding)picker.ItemDisplayBinding).Path);
             return label.Text;
         }
 
@@ -209,7 +209,7 @@ namespace TalviTix.Host
                 foreach (var group in list.ItemsSource ?? new object[0])
                 {
                     var groupHeader = new Label { BindingContext = group };
-                    groupHeader.SetBinding(Label.TextProperty, list.GroupDisplayBinding);
+                    groupHeader.SetBinding(Label.TextProperty, ((Binding)list.GroupDisplayBinding).Path);
                     Add($"== {groupHeader.Text}", null);
                     foreach (var item in (IEnumerable)group)
                     {
@@ -252,6 +252,7 @@ namespace TalviTix.Host
         /// </summary>
         public bool Do(string command)
         {
+            var typing = command.TrimStart();
             command = command.Trim();
             var understood = true;
             var dialog = dialogs.FirstOrDefault();
@@ -277,10 +278,10 @@ namespace TalviTix.Host
             }
             else
             {
-                var space = command.IndexOf(' ');
-                var number = space < 0 ? command : command.Substring(0, space);
+                var space = typing.IndexOf(' ');
+                var number = space < 0 ? command : typing.Substring(0, space);
                 understood = int.TryParse(number, out var n) && n >= 1 && n <= Items.Count && Items[n - 1].Act != null;
-                if (understood) Items[n - 1].Act(space < 0 ? null : command.Substring(space + 1));
+                if (understood) Items[n - 1].Act(space < 0 ? null : typing.Substring(space + 1).TrimEnd('\r', '\n'));
             }
             Settle();
             return understood;

@@ -128,6 +128,17 @@ namespace Prism.Navigation
                 {
                     var old = Application.Current.MainPage;
                     var oldModals = old?.Navigation.ModalStack.ToList() ?? new List<Page>();
+                    // A new main page leaves no modal page over it (the platform drops them).
+                    popping = true;
+                    try
+                    {
+                        foreach (var modal in oldModals)
+                            await old.Navigation.PopModalAsync(false);
+                    }
+                    finally
+                    {
+                        popping = false;
+                    }
                     Application.Current.MainPage = pages[0];
                     foreach (var removed in oldModals.Prepend(old).Where(p => p != null))
                         Destroy(removed);

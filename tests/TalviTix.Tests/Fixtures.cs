@@ -100,6 +100,14 @@ namespace TalviTix.Tests
             return Type("Entry [Email]", email).Type("Entry [Password]", password).Tap("Button: Sign in");
         }
 
+        /// <summary>
+        /// The label of the current page that shows this text.
+        /// </summary>
+        public Xamarin.Forms.Label Label(string text) => Descendants(Page).OfType<Xamarin.Forms.Label>().First(l => l.Text == text);
+
+        static System.Collections.Generic.IEnumerable<Xamarin.Forms.Element> Descendants(Xamarin.Forms.Element element) =>
+            ((Xamarin.Forms.IElementController)element).LogicalChildren.SelectMany(c => new[] { c }.Concat(Descendants(c)));
+
         public void Dispose() => Phone.Stop();
     }
 }

@@ -20,6 +20,7 @@ namespace TalviTix.Host
         }
 
         readonly List<object> dialogs = new List<object>();
+        readonly HashSet<Label> named = new HashSet<Label>();
 
         public MainLoop Loop { get; } = new MainLoop();
         public App App { get; private set; }
@@ -94,6 +95,7 @@ namespace TalviTix.Host
         void Collect()
         {
             Items.Clear();
+            named.Clear();
             var root = App.MainPage.Navigation.ModalStack.LastOrDefault() ?? App.MainPage;
             Walk(root);
             if (dialogs.FirstOrDefault() is AlertArguments alert)
@@ -137,7 +139,13 @@ namespace TalviTix.Host
                     if (page is ContentPage content) Walk(content.Content);
                     return;
                 case View view when Tap(view) != null && !(view is Label) && !(view is Image):
-                    Add($"Tap: {TextInside(view)}", _ => Tap(view).SendTapped(view));
+                    // A row of text is one tap; a card with its own buttons is a tap and its parts.
+                    var parts = Descendants(view).Any(d => d is Button || d is ImageButton || d is InputView);
+                    var pictures = Descendants(view).OfType<Image>().Where(i => i.IsVisible && i.Source is UriImageSource).Select(i => ((UriImageSource)i.Source).Uri.Segments.Last()).ToList();
+                    Add(parts ? "Tap: card" : $"Tap: {TextInside(view)}{(pictures.Count > 0 ? $" ({string.Join(", ", pictures)})" : "")}", _ => Tap(view).SendTapped(view));
+                    if (!parts) return;
+                    break;
+                case Label label when named.Contains(label):
                     return;
                 case Label label:
                     var text = Text(label);
@@ -170,7 +178,10 @@ namespace TalviTix.Host
                     Add($"Switch: {(toggle.IsToggled ? "on" : "off")}", _ => { if (toggle.IsEnabled) toggle.IsToggled = !toggle.IsToggled; });
                     return;
                 case CheckBox check:
-                    Add($"CheckBox: [{(check.IsChecked ? "x" : " ")}]{(check.IsEnabled ? "" : " (disabled)")}", _ => { if (check.IsEnabled) check.IsChecked = !check.IsChecked; });
+                    // The label beside it in its grid row names it.
+                    var name = (check.Parent as Grid)?.Children.OfType<Label>().FirstOrDefault(l => Grid.GetRow(l) == Grid.GetRow(check));
+                    if (name != null) named.Add(name);
+                    Add($"CheckBox: [{(check.IsChecked ? "x" : " ")}] {name?.Text}{(check.IsEnabled ? "" : " (disabled)")}", _ => { if (check.IsEnabled) check.IsChecked = !check.IsChecked; });
                     return;
                 case StackLayout stack when stack.Children.Count > 1 && stack.Children.All(c => c is Label l && Tap(l) == null):
                     var texts = stack.Children.Where(c => c.IsVisible).Select(c => Text((Label)c)).Where(t => !string.IsNullOrEmpty(t)).ToList();
@@ -183,9 +194,9 @@ namespace TalviTix.Host
                     WalkList(list);
                     return;
                 case SwipeView swipe:
+                    Walk(swipe.Content);
                     foreach (var swipeItem in swipe.RightItems.OfType<SwipeItem>())
                         Add($"Swipe: {swipeItem.Text}", _ => ((IMenuItemController)swipeItem).Activate());
-                    Walk(swipe.Content);
                     return;
             }
             foreach (var child in ((IElementController)element).LogicalChildren.ToList())

@@ -111,7 +111,7 @@ namespace TalviTix.Host
 
         public IIsolatedStorageFile GetUserStoreForApplication() => new HostStorage();
 
-        public void OpenUriAction(Uri uri) => Console.WriteLine($"(opened {uri})");
+        public void OpenUriAction(Uri uri) => Console.WriteLine($"(opened {uri.AbsoluteUri})");
 
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {

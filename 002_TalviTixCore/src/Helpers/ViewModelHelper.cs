@@ -189,9 +189,9 @@ namespace TalviTix.Core.Helpers
                                         IsReadOnly = isReadOnly
                                     }));
 
-                                    // The control is shown only while it holds fewer than 5
-                                    // values. For example, 4 values keep it visible and 5 hide it.
-                                    control.IsVisible = control.Data.Count < 5;
+                                    // The control is shown only while it holds fewer than 12
+                                    // values, as AddData and RemoveData keep it.
+                                    control.IsVisible = control.Data.Count < 12;
 
                                     // This cannot hold after RemoveEmptyEntries unless
                                     // CurrentValue was only separators, such as "||". In that case

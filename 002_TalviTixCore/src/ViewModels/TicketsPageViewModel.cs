@@ -1,3 +1,4 @@
+using Newtonsoft.Json;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Navigation;
@@ -8,6 +9,7 @@ using TalviTix.Core.Interfaces;
 using TalviTix.Core.ViewModels.Domain;
 using TalviTix.Infrastructure.Interfaces.Repositories;
 using TalviTix.Infrastructure.Interfaces.Services;
+using TalviTix.Infrastructure.Models.Responses;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -213,20 +215,21 @@ namespace TalviTix.Core.ViewModels
             eventAggregator.GetEvent<EditTicketEvent>().Subscribe(EditTicket);
             eventAggregator.GetEvent<ViewTicketEvent>().Subscribe(ViewTicket);
             eventAggregator.GetEvent<OpenAttachmentEvent>().Subscribe(OpenAttachment);
+            eventAggregator.GetEvent<SelectTicketEvent>().Subscribe(SelectTicket);
 
-            // Filters are only read on a fresh navigation; on a return to this page the previous
-            // filters are kept and only the attachments list is reset.
-            if (parameters.GetNavigationMode() == NavigationMode.New)
+            // Filters come back from the filter page, which returns here with GoBackAsync; a
+            // return without them keeps the previous filters and only resets the attachments list.
+            if (parameters.ContainsKey("FilteredStatus") || parameters.ContainsKey("FilteredTypes"))
             {
                 if (parameters.ContainsKey("FilteredStatus"))
                 {
-                    pageCount = 1;
+                    currentPage = 1;
                     filteredStatus = parameters["FilteredStatus"].ToString();
                 }
 
                 if (parameters.ContainsKey("FilteredTypes"))
                 {
-                    pageCount = 1;
+                    currentPage = 1;
                     filteredTypes = parameters["FilteredTypes"].ToString();
                 }
             }
@@ -252,6 +255,19 @@ namespace TalviTix.Core.ViewModels
             eventAggregator.GetEvent<EditTicketEvent>().Unsubscribe(EditTicket);
             eventAggregator.GetEvent<ViewTicketEvent>().Unsubscribe(ViewTicket);
             eventAggregator.GetEvent<OpenAttachmentEvent>().Unsubscribe(OpenAttachment);
+            eventAggregator.GetEvent<SelectTicketEvent>().Unsubscribe(SelectTicket);
+        }
+
+        /// <summary>
+        /// A selected ticket that has attachments shows them in the attachments popup.
+        /// </summary>
+        private void SelectTicket(TicketViewModel ticket)
+        {
+            if (string.IsNullOrEmpty(ticket.Attachments))
+                return;
+
+            Attachments = ViewModelHelper.SetAttachments(JsonConvert.DeserializeObject<List<Attachment>>(ticket.Attachments), eventAggregator);
+            IsAttachmentsPopUpVisible = true;
         }
 
         private async void EditTicket(TicketViewModel ticket)

@@ -182,6 +182,11 @@ namespace TalviTix.Core.ViewModels.Domain
             this.TicketsViewModel.DeleteTicket(this.TicketNumber);
         }
 
+        public DelegateCommand SelectTicketCommand
+        {
+            get { return new DelegateCommand(() => this.eventAggregator.GetEvent<SelectTicketEvent>().Publish(this)); }
+        }
+
         public DelegateCommand ViewTicketCommand
         {
             get { return new DelegateCommand(ViewTicket); }

@@ -8,8 +8,7 @@ using Xunit;
 
 namespace TalviTix.Tests
 {
-    [Collection("app")]
-    public class AccountTests
+    public class AccountTests : BackendTest
     {
         [Fact]
         public void SignUpChecksTheFieldsLiveCreatesTheDriverAndSignsIn()

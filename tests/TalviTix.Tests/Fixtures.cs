@@ -12,14 +12,14 @@ using Xunit;
 namespace TalviTix.Tests
 {
     /// <summary>
-    /// The backend stand-in, started fresh on localhost:5080 (where the app's settings point) for
-    /// the test collection.
+    /// A test against the backend stand-in, started fresh from its seed on localhost:5080 (where
+    /// the app's settings point) for each test.
     /// </summary>
-    public class ApiFixture : IDisposable
+    public abstract class BackendTest : IDisposable
     {
         readonly Process api;
 
-        public ApiFixture()
+        protected BackendTest()
         {
             if (Listening()) throw new InvalidOperationException("localhost:5080 is taken: stop the backend stand-in (bash run.sh stop) first.");
             api = Process.Start(new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "TalviTix.Api.dll"))
@@ -44,11 +44,6 @@ namespace TalviTix.Tests
         }
     }
 
-    [CollectionDefinition("app")]
-    public class AppCollection : ICollectionFixture<ApiFixture>
-    {
-    }
-
     /// <summary>
     /// Drives the app through the phone stand-in, by the text of what the screen shows.
     /// </summary>
@@ -68,26 +63,26 @@ namespace TalviTix.Tests
 
         public Xamarin.Forms.Page Page => Phone.CurrentPage;
 
-        int Find(string text)
+        int Find(string text, int skip)
         {
-            var index = Phone.Items.FindIndex(i => i.Act != null && i.Text.Contains(text));
-            Assert.True(index >= 0, $"'{text}' is not on the screen:\n{Screen}");
-            return index + 1;
+            var matches = Phone.Items.Select((item, i) => (item, i)).Where(x => x.item.Act != null && x.item.Text.Contains(text)).ToList();
+            Assert.True(matches.Count > skip, $"'{text}' is not on the screen:\n{Screen}");
+            return matches[skip].i + 1;
         }
 
         public Driver Tap(string text, int skip = 0)
         {
-            var matches = Phone.Items.Select((item, i) => (item, i)).Where(x => x.item.Act != null && x.item.Text.Contains(text)).ToList();
-            Assert.True(matches.Count > skip, $"'{text}' is not on the screen:\n{Screen}");
-            Assert.True(Phone.Do((matches[skip].i + 1).ToString()));
+            Assert.True(Phone.Do(Find(text, skip).ToString()));
             return this;
         }
 
-        public Driver Type(string field, string text)
+        public Driver Type(string field, string text, int skip = 0)
         {
-            Assert.True(Phone.Do($"{Find(field)} {text}"));
+            Assert.True(Phone.Do($"{Find(field, skip)} {text}"));
             return this;
         }
+
+        public int Count(string text) => Phone.Items.Count(i => i.Text.Contains(text));
 
         public Driver Say(string command)
         {

@@ -10,8 +10,7 @@ using Xunit;
 
 namespace TalviTix.Tests
 {
-    [Collection("app")]
-    public class SignInTests
+    public class SignInTests : BackendTest
     {
         [Fact]
         public void StartLoadsTheClientThenSignsInOrSkipsSignIn()

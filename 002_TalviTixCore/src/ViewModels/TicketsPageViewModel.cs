@@ -372,7 +372,7 @@ namespace TalviTix.Core.ViewModels
                     // change for the binding.
                     Tickets = ViewModelHelper.TicketToTicketViewModel(response, this, eventAggregator);
 
-                    if (Tickets.Any())
+                    if (Tickets != null && Tickets.Any())
                     {
                         AreTicketsAvailable = true;
                     }

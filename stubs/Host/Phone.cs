@@ -21,6 +21,7 @@ namespace TalviTix.Host
 
         readonly List<object> dialogs = new List<object>();
         readonly HashSet<Label> named = new HashSet<Label>();
+        readonly HashSet<ScrollView> scrolls = new HashSet<ScrollView>();
 
         public MainLoop Loop { get; } = new MainLoop();
         public App App { get; private set; }
@@ -64,9 +65,12 @@ namespace TalviTix.Host
             Collect();
         }
 
-        static bool EnablePlatform(Element element)
+        bool EnablePlatform(Element element)
         {
             if (element == null) return false;
+            // As a renderer does, a scroll view reports each requested scroll done.
+            if (element is ScrollView scroll && scrolls.Add(scroll))
+                ((IScrollViewController)scroll).ScrollToRequested += (sender, e) => ((IScrollViewController)scroll).SendScrollFinished();
             var changed = ((IElementController)element).LogicalChildren.ToList().Aggregate(false, (a, c) => EnablePlatform(c) | a);
             if (element is NavigationPage navigation)
                 changed = navigation.Navigation.NavigationStack.Aggregate(changed, (a, p) => EnablePlatform(p) | a);

@@ -109,7 +109,7 @@ namespace TalviTix.Core.ViewModels
                 // Setting the expiry to DateTime.MinValue makes any stored session count as
                 // expired, even if the token removal below fails.
                 resourcesService.AddOrUpdateValue("ExpirationTime", DateTime.MinValue);
-                secureStorageService.Remove("Token");
+                secureStorageService.Remove("DriverToken");
 
                 // Deleting the stored driver id stops the next sign-in from reusing the last
                 // driver.

@@ -15,13 +15,11 @@ namespace Prism.Commands
             this.canExecuteMethod = canExecuteMethod ?? (() => true);
         }
 
-        public event EventHandler CanExecuteChanged;
+        public event EventHandler CanExecuteChanged { add { } remove { } }
 
         public void Execute() => executeMethod();
 
         public bool CanExecute() => canExecuteMethod();
-
-        public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
 
         bool ICommand.CanExecute(object parameter) => CanExecute();
 

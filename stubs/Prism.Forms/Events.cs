@@ -46,8 +46,6 @@ namespace Prism.Events
 
         public void Unsubscribe(SubscriptionToken token) => subscribers.RemoveAll(s => s.Key == token);
 
-        public bool Contains(SubscriptionToken token) => subscribers.Any(s => s.Key == token);
-
         public void Publish(TPayload payload)
         {
             foreach (var subscriber in subscribers.ToList())

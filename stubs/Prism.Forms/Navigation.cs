@@ -84,9 +84,9 @@ namespace Prism.Navigation
     /// </summary>
     public class PageNavigationService : INavigationService
     {
-        readonly Func<string, PageNavigationService, Page> createPage;
+        readonly Func<string, Page> createPage;
 
-        public PageNavigationService(Func<string, PageNavigationService, Page> createPage)
+        public PageNavigationService(Func<string, Page> createPage)
         {
             this.createPage = createPage;
         }
@@ -115,7 +115,7 @@ namespace Prism.Navigation
                 parameters = Copy(parameters, NavigationMode.New);
                 var uri = new Uri(name, UriKind.RelativeOrAbsolute);
                 var segments = (uri.IsAbsoluteUri ? uri.AbsolutePath : name).Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
-                var pages = segments.Select(s => createPage(s, null)).ToList();
+                var pages = segments.Select(createPage).ToList();
                 for (int i = 1; i < pages.Count; i++)
                     await AddChild(pages[i - 1], pages[i]);
 

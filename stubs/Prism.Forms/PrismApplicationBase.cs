@@ -72,7 +72,7 @@ namespace Prism
 
         protected INavigationService GetNavigationService() => CurrentNavigationService ?? CreateNavigationService();
 
-        Page CreatePage(string name, PageNavigationService unused)
+        Page CreatePage(string name)
         {
             var navigationService = CreateNavigationService();
             pendingNavigationService = navigationService;

@@ -25,8 +25,6 @@ namespace Prism.Services
         public static IActionSheetButton CreateButton(string text, Action action) => new ActionSheetButton { Text = text, Action = action };
 
         public static IActionSheetButton CreateCancelButton(string text, Action action = null) => new ActionSheetButton { Text = text, Action = action, IsCancel = true };
-
-        public static IActionSheetButton CreateDestroyButton(string text, Action action = null) => new ActionSheetButton { Text = text, Action = action, IsDestroy = true };
     }
 
     public interface IPageDialogService

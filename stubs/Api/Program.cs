@@ -139,7 +139,7 @@ app.MapGet("/api/tickets", (string driverId, string clientId, int page, string t
         .Reverse().ToList();
     var size = (int)seed["pageSize"];
     var pageCount = Math.Max(1, (tickets.Count + size - 1) / size);
-    page = Math.Clamp(page, 1, pageCount);
+    page = Math.Max(page, 1);
     var head = new[] { ("Number", "Ticket"), ("Type", "Type"), ("ShipmentLocation", "Shipment location"), ("AppointmentTime", "Appointment time"),
                        ("Status", "Status"), ("ticketId", ""), ("QRCodeUrl", ""), ("Attachments", "") };
     var body = tickets.Skip((page - 1) * size).Take(size).Select(t => new

@@ -30,6 +30,7 @@ namespace TalviTix.Tests
             Assert.Contains("Welcome!", driver.Screen);
             driver.Tap("arrow_next");
             Assert.Contains("Great! we are almost ready to go!", driver.Screen);
+            Assert.Contains("Picker [Choose the trailer type]", driver.Screen);
 
             driver.Tap("arrow_back");
             Assert.Contains("Welcome!", driver.Screen);

@@ -59,7 +59,7 @@ namespace TalviTix.Host
         /// Runs the main loop until the app is idle; pages that appeared are enabled as a renderer
         /// would (which lets their alerts through) and run again.
         /// </summary>
-        void Settle()
+        public void Settle()
         {
             do Loop.RunUntilIdle(); while (EnablePlatform(App.MainPage) | App.MainPage.Navigation.ModalStack.Aggregate(false, (a, p) => EnablePlatform(p) | a));
             Collect();
@@ -280,6 +280,11 @@ namespace TalviTix.Host
             {
                 dialogs.Remove(sheet);
                 sheet.SetResult(command);
+            }
+            else if (dialog != null)
+            {
+                // An alert or action sheet takes only its own buttons.
+                understood = false;
             }
             else if (command == "back")
             {

@@ -58,7 +58,7 @@ namespace TalviTix.Tests
             (signUp.Driver.FirstName, signUp.Driver.LastName, signUp.Driver.Email, signUp.Driver.PhoneNumber, signUp.Driver.Password) =
                 ("Sam", "Lee", "sam.lee@driver.example", "5550111", "Abcdef1!");
             signUp.SignUpCommand.Execute();
-            second.Say("back");
+            second.Phone.Settle();
             Assert.Contains("The email is already registered", second.Screen);
         }
 
@@ -72,7 +72,7 @@ namespace TalviTix.Tests
             void Expect(string alert)
             {
                 signUp.SignUpCommand.Execute();
-                driver.Say("back");
+                driver.Phone.Settle();
                 Assert.Contains($"ALERT TalviTix: {alert} [OK]", driver.Screen);
                 driver.Say("OK");
             }

@@ -95,7 +95,7 @@ namespace TalviTix.Tests
             driver.Say("back");
 
             Tickets(driver).Tickets.First(t => t.Status.ToString() == "Done").OpenQrCodeCommand.Execute();
-            driver.Say("menu").Say("menu");
+            driver.Phone.Settle();
             Assert.IsType<TicketsPage>(driver.Page);
         }
 

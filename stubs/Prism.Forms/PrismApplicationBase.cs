@@ -19,7 +19,6 @@ namespace Prism
     public abstract class PrismApplicationBase : Application
     {
         readonly IPlatformInitializer platformInitializer;
-        PageNavigationService pendingNavigationService;
 
         protected PrismApplicationBase(IPlatformInitializer platformInitializer = null)
         {
@@ -44,8 +43,7 @@ namespace Prism
             RegisterTypes(container);
             ViewModelLocationProvider.SetDefaultViewModelFactory((view, type) =>
             {
-                var navigationService = pendingNavigationService ?? CreateNavigationService();
-                pendingNavigationService = null;
+                var navigationService = CurrentNavigationService ?? CreateNavigationService();
                 navigationService.Page = view as Page;
                 return ResolveWith(navigationService, type);
             });
@@ -68,16 +66,14 @@ namespace Prism
         /// The navigation service handed to whatever the container builds for the page being
         /// created; the application's own service otherwise.
         /// </summary>
-        protected PageNavigationService CurrentNavigationService { get; private set; }
+        PageNavigationService CurrentNavigationService { get; set; }
 
-        protected INavigationService GetNavigationService() => CurrentNavigationService ?? CreateNavigationService();
+        INavigationService GetNavigationService() => CurrentNavigationService ?? CreateNavigationService();
 
         Page CreatePage(string name)
         {
             var navigationService = CreateNavigationService();
-            pendingNavigationService = navigationService;
             var page = (Page)ResolveWith(navigationService, PageNavigationRegistry.GetPageType(name));
-            pendingNavigationService = null;
             navigationService.Page = page;
             if (page.BindingContext == null)
                 page.BindingContext = ViewModelLocationProvider.CreateViewModel(page);

@@ -73,7 +73,11 @@ namespace TalviTix.Tests
             driver.Tap("Button: Change password");
             Assert.Contains("Entry []", driver.Screen);
 
-            driver.Type("Entry []", "Wrong123!").Type("Entry []", "abc", 1);
+            driver.Type("Entry []", "Wrong123!");
+            Assert.Contains("Entry []: *********", driver.Screen);
+            driver.Tap("Tap image: password_signup.png");
+            Assert.Contains("Entry []: Wrong123!", driver.Screen);
+            driver.Type("Entry []", "abc", 1);
             Assert.Contains("Password must contain at least one upper case letter", driver.Screen);
             driver.Type("Entry []", "Truck456!", 1).Type("Entry []", "Truck45", 2);
             Assert.Contains("Passwords do not match.", driver.Screen);

@@ -53,14 +53,26 @@ namespace TalviTix.Tests
             Assert.Contains("Email or Password Incorrect", driver.Screen);
             driver.Say("OK");
 
-            driver.SignIn();
+            // East of UTC the stored expiry must still read as UTC, as RefreshToken compares it.
+            var zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                driver.SignIn();
+                Assert.InRange(App.Resolve<IResourcesService>().GetValueOrDefault("ExpirationTime", DateTime.MinValue), DateTime.UtcNow.AddMinutes(50), DateTime.UtcNow.AddMinutes(61));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
 
             Assert.IsType<TicketsPage>(driver.Page);
             Assert.Contains("Ticket: T-1007", driver.Screen);
             Assert.True(File.Exists(Path.Combine(driver.DataFolder, "DriverId")));
             var token = App.Resolve<ISecureStorageService>().GetAsync<Token>("DriverToken").Result;
             Assert.Equal("driver-1", token.DriverId);
-            Assert.True(App.Resolve<IResourcesService>().GetValueOrDefault("ExpirationTime", DateTime.MinValue) > DateTime.Now.AddMinutes(50));
         }
 
         [Fact]

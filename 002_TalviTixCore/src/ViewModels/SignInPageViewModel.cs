@@ -143,9 +143,9 @@ namespace TalviTix.Core.ViewModels
                     var response = await securityRepository.GetToken(UserEmail, UserPassword);
                     if (response.HttpResponse.IsSuccessStatusCode)
                     {
-                        // Expiry is stored in local device time: Expires_in of 3600 at 10:00 gives
-                        // 11:00. Changing the device clock shifts it.
-                        resourcesService.AddOrUpdateValue("ExpirationTime", DateTime.Now.AddSeconds((double)response.Data.Expires_in));
+                        // Expiry is stored in UTC, as RefreshToken compares it: Expires_in of 3600
+                        // at 10:00 UTC gives 11:00 UTC. Changing the device clock shifts it.
+                        resourcesService.AddOrUpdateValue("ExpirationTime", DateTime.UtcNow.AddSeconds((double)response.Data.Expires_in));
                         // The token must be stored before GetDriverInfo, because the driver
                         // request may rely on it.
                         await secureStorageService.SetAsync(response.Data, "DriverToken");

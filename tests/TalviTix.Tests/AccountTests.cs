@@ -1,7 +1,9 @@
+using System;
 using System.Linq;
 using Prism.Events;
 using TalviTix.Core.ViewModels;
 using TalviTix.Core.ViewModels.Domain;
+using TalviTix.Infrastructure.Interfaces.Services;
 using TalviTix.Views;
 using Xamarin.Forms;
 using Xunit;
@@ -43,9 +45,14 @@ namespace TalviTix.Tests
             Assert.DoesNotContain("ALERT", driver.Screen);
 
             Type(5, "Abcdef1!");
-            driver.Tap("Button: Sign up");
-            Assert.Contains("Your account has been registered with success", driver.Screen);
-            driver.Say("OK");
+            // East of UTC the stored expiry must still read as UTC, as RefreshToken compares it.
+            driver.EastOfUtc(() =>
+            {
+                driver.Tap("Button: Sign up");
+                Assert.Contains("Your account has been registered with success", driver.Screen);
+                driver.Say("OK");
+                Assert.InRange(App.Resolve<IResourcesService>().GetValueOrDefault("ExpirationTime", DateTime.MinValue), DateTime.UtcNow.AddMinutes(50), DateTime.UtcNow.AddMinutes(61));
+            });
 
             Assert.IsType<ProfilePage>(driver.Page);
             Assert.Contains("Sam Lee", driver.Screen);

@@ -96,6 +96,25 @@ namespace TalviTix.Tests
         }
 
         /// <summary>
+        /// Runs the steps with the phone's clock east of UTC (Tokyo), then puts the zone back.
+        /// </summary>
+        public void EastOfUtc(Action steps)
+        {
+            var zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                steps();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
+
+        /// <summary>
         /// The label of the current page that shows this text.
         /// </summary>
         public Xamarin.Forms.Label Label(string text) => Descendants(Page).OfType<Xamarin.Forms.Label>().First(l => l.Text == text);

@@ -54,19 +54,11 @@ namespace TalviTix.Tests
             driver.Say("OK");
 
             // East of UTC the stored expiry must still read as UTC, as RefreshToken compares it.
-            var zone = Environment.GetEnvironmentVariable("TZ");
-            Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
-            TimeZoneInfo.ClearCachedData();
-            try
+            driver.EastOfUtc(() =>
             {
                 driver.SignIn();
                 Assert.InRange(App.Resolve<IResourcesService>().GetValueOrDefault("ExpirationTime", DateTime.MinValue), DateTime.UtcNow.AddMinutes(50), DateTime.UtcNow.AddMinutes(61));
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("TZ", zone);
-                TimeZoneInfo.ClearCachedData();
-            }
+            });
 
             Assert.IsType<TicketsPage>(driver.Page);
             Assert.Contains("Ticket: T-1007", driver.Screen);

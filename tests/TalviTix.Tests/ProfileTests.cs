@@ -79,6 +79,10 @@ namespace TalviTix.Tests
             Assert.Contains("Entry []: Wrong123!", driver.Screen);
             driver.Type("Entry []", "abc", 1);
             Assert.Contains("Password must contain at least one upper case letter", driver.Screen);
+            // A binding that clears the typed new password: the rules count it as empty.
+            User(driver).Driver.Password = null;
+            driver.Phone.Settle();
+            Assert.Contains("Password must be at least 6-32 characters long", driver.Screen);
             driver.Type("Entry []", "Truck456!", 1).Type("Entry []", "Truck45", 2);
             Assert.Contains("Passwords do not match.", driver.Screen);
             Assert.Equal(1, driver.Count("Button: Save password"));

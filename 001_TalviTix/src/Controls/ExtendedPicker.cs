@@ -155,9 +155,9 @@ namespace TalviTix.Controls
         }
 
         
-        public int ExplicitFocus
+        public bool ExplicitFocus
         {
-            get { return (int)GetValue(ExplicitFocusProperty); }
+            get { return (bool)GetValue(ExplicitFocusProperty); }
             set { SetValue(ExplicitFocusProperty, value); }
         }
     }

@@ -308,7 +308,13 @@ namespace TalviTix.Services
                 // caller cannot reuse it afterwards.
                 using (var formData = new MultipartFormDataContent())
                 {
-                    formData.Add(multipart, name, fileName);
+                    // The name and file name are optional: the content goes in with those given.
+                    if (name == null)
+                        formData.Add(multipart);
+                    else if (fileName == null)
+                        formData.Add(multipart, name);
+                    else
+                        formData.Add(multipart, name, fileName);
                     
                     if (headers != null)
                     {

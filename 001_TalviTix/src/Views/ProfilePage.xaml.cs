@@ -150,9 +150,9 @@ namespace TalviTix.Views
         public void PasswordRulesVerification()
         {
             // Allowed length is 6 to 32 inclusive: 5 or 33 characters shows the message, while 6
-            // and 32 hide it.
-            if (NewPassword.Length < 6 ||
-               NewPassword.Length > 32)
+            // and 32 hide it. A cleared (null) password counts as empty.
+            if ((NewPassword ?? "").Length < 6 ||
+               (NewPassword ?? "").Length > 32)
             {
                 MessageMinimumCharacters.IsVisible = true;
             }

@@ -62,8 +62,8 @@ namespace TalviTix.Tests
             using var second = new Driver();
             second.Tap("Sign up");
             var signUp = (SignUpPageViewModel)second.Page.BindingContext;
-            (signUp.Driver.FirstName, signUp.Driver.LastName, signUp.Driver.Email, signUp.Driver.PhoneNumber, signUp.Driver.Password) =
-                ("Sam", "Lee", "sam.lee@driver.example", "5550111", "Abcdef1!");
+            (signUp.Driver.FirstName, signUp.Driver.LastName, signUp.Driver.Email, signUp.Driver.PhoneNumber, signUp.Driver.Password, signUp.ConfirmPassword) =
+                ("Sam", "Lee", "sam.lee@driver.example", "5550111", "Abcdef1!", "Abcdef1!");
             signUp.SignUpCommand.Execute();
             second.Phone.Settle();
             Assert.Contains("The email is already registered", second.Screen);
@@ -99,6 +99,8 @@ namespace TalviTix.Tests
             Expect("The field 'Phone number' only accepts maximum 15 characters");
             signUp.Driver.PhoneNumber = "555";
             Expect("Password field cannot be empty");
+            (signUp.Driver.Password, signUp.ConfirmPassword) = ("Abcdef1!", "Abcdef1");
+            Expect("Passwords do not match.");
         }
 
         [Fact]
@@ -122,6 +124,10 @@ namespace TalviTix.Tests
             driver.Tap("Tap: +1").Type("Search", "fin").Tap("Finland");
             Assert.IsType<SignUpPage>(driver.Page);
             Assert.Contains("Tap: +358", driver.Screen);
+
+            // Typing before the codes have loaded finds nothing (and breaks nothing).
+            var loading = new CallingCodesPageViewModel(null, null, null, null, null, null, null) { SearchText = "fin" };
+            Assert.Empty(loading.CallingCodeGroups);
         }
 
         [Fact]

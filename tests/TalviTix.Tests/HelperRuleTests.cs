@@ -58,7 +58,8 @@ namespace TalviTix.Tests
                         {
                             new Control { Key = "sealNumber", Type = "select|multiple", CurrentValue = "A1||B2" },
                             new Control { Key = "refrigeratedPickUp", Type = "select|radio", CurrentValue = "Yes" },
-                            new Control { Key = "fuelLevel", Type = "select|dropDown", CurrentValue = "1/2", Data = new List<Data> { new Data { Value = "1/4" }, new Data { Value = "1/2" } } }
+                            new Control { Key = "fuelLevel", Type = "select|dropDown", CurrentValue = "1/2", Data = new List<Data> { new Data { Value = "1/4" }, new Data { Value = "1/2" } } },
+                            new Control { Key = "inboundShipment", Type = "text|service", CurrentValue = "SH100" }
                         }
                     }
                 }
@@ -74,11 +75,15 @@ namespace TalviTix.Tests
             Assert.Same(detail.Sections[0], ViewModelHelper.FuelLevelSection);
 
             controls[1].IsSelected = false;
+            controls[3].TextServiceValues = ViewModelHelper.SetShipments(new List<Shipment> { new Shipment { Key = "Carrier", Value = "Blue Line Freight" } });
             var request = ViewModelHelper.GetControlsRequest(detail).ToDictionary(c => c.Key, c => c.Value);
 
             Assert.Equal("A1||B2", request["sealNumber"]);
             Assert.Equal("No", request["refrigeratedPickUp"]);
             Assert.Equal("1/2", request["fuelLevel"]);
+            // A checked shipment sends its number and each row it found under the row's own key.
+            Assert.Equal("SH100", request["inboundShipment"]);
+            Assert.Equal("Blue Line Freight", request["Carrier"]);
         }
     }
 }

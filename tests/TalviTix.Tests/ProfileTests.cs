@@ -39,6 +39,9 @@ namespace TalviTix.Tests
             Assert.Contains("Alexander Moreno", driver.Screen);
             Assert.Contains("+358 5550100", driver.Screen);
             Assert.Contains("License state: Nevada", driver.Screen);
+            // The saved profile is shown from its own copy: a cancelled edit does not reach it.
+            driver.Tap("Button: Edit").Type("Entry []: Alexander", "Zed").Tap("Button: Cancel");
+            Assert.Contains("Alexander Moreno", driver.Screen);
 
             using var again = new Driver(driver.DataFolder);
             Assert.Equal(("Alexander", "NV", "FI"), (App.Resolve<ContextViewModel>().Driver.FirstName, App.Resolve<ContextViewModel>().Driver.LicenseStateCode, App.Resolve<ContextViewModel>().Driver.CountryCode));
@@ -95,6 +98,7 @@ namespace TalviTix.Tests
             driver.Say("OK").Type("Entry []", "Truck123!").Tap("Button: Save password");
             Assert.Contains("Your account has been updated", driver.Screen);
             driver.Say("OK");
+            Assert.DoesNotContain("Button: Save password", driver.Screen);
 
             using var next = new Driver().SignIn(password: "Truck456!");
             Assert.IsType<TicketsPage>(next.Page);

@@ -78,9 +78,11 @@ namespace TalviTix.Tests
             Assert.Contains("ALERT Delete Ticket confirmation: Are you sure you want to delete the ticket #T-1007 ?", driver.Screen);
             driver.Say("CANCEL");
             Assert.Contains("Ticket: T-1007", driver.Screen);
-            driver.Tap("Action: Delete").Say("CONFIRM");
+            // After a second page the reload starts again at the first.
+            driver.Tap("Load more...").Tap("Action: Delete").Say("CONFIRM");
             Assert.DoesNotContain("Ticket: T-1007", driver.Screen);
             Assert.Equal(5, driver.Count("Ticket: T-"));
+            Assert.Contains("Load more...", driver.Screen);
         }
 
         [Fact]

@@ -330,7 +330,7 @@ namespace TalviTix.Core.Helpers
                     Value = control.CurrentValue
                 });
 
-                // One more pair with the control's own key and value is added for each entry in
+                // One more pair, with the entry's own key and value, is added for each entry in
                 // TextServiceValues.
                 control
                     .TextServiceValues?
@@ -339,8 +339,8 @@ namespace TalviTix.Core.Helpers
                         {
                             controls.Add(new ControlRequest
                             {
-                                Key = control.Key,
-                                Value = control.CurrentValue
+                                Key = shipment.Key,
+                                Value = shipment.Value
                             });
                         });
             }));

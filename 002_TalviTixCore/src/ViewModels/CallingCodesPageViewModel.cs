@@ -22,7 +22,7 @@ namespace TalviTix.Core.ViewModels
     /// </summary>
     public class CallingCodesPageViewModel : ViewModelBase
     {
-        List<CallingCodeViewModel> callingCodes;
+        List<CallingCodeViewModel> callingCodes = new List<CallingCodeViewModel>();
         readonly IResourcesService resourcesService;
         readonly IMetricsService metricsService;
         readonly IDialogService dialogService;
@@ -104,8 +104,8 @@ namespace TalviTix.Core.ViewModels
             }
 
             // Matching is a case-insensitive substring test on the country name, so "ger" finds
-            // both "Algeria" and "Germany". Before the codes have loaded, callingCodes is null and
-            // this query would throw.
+            // both "Algeria" and "Germany". Before the codes have loaded, or after the load failed,
+            // the list is empty and so is the result.
             var result = callingCodes.Where(c => c.Name.ToLower().Contains(searchText.ToLower()));
             GroupCallingCodes(result.ToList());
 

@@ -37,6 +37,8 @@ namespace TalviTix.Core.ViewModels
         {
             this.eventAggregator = eventAggregator;
             this.contextViewModel = contextViewModel;
+            // The page's own service until a shown page hands over its own.
+            NavigationService = navigationService;
 
             // Any earlier subscription, held by its token in the shared context, is removed first.
             // Each new instance therefore leaves exactly one handler, and navigation is not
@@ -47,7 +49,6 @@ namespace TalviTix.Core.ViewModels
 
         async void Navigate(string pageName)
         {
-            // If NavigationService has not been set yet, this call throws.
             await NavigationService.NavigateAsync(pageName);
         }
     }

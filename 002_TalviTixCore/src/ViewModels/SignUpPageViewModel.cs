@@ -492,12 +492,19 @@ namespace TalviTix.Core.ViewModels
                 return false;
             }
 
-            // There is no minimum length, and ConfirmPassword is never compared with Password
-            // here.
+            // There is no minimum length.
             if (Driver.Password.Length > 32)
             {
                 await dialogService.DisplayAlertAsync(resourcesService.GetResource("ApplicationName"),
                                                       "The field 'Password' only accepts maximum 32 characters",
+                                                      "OK");
+                return false;
+            }
+
+            if (Driver.Password != ConfirmPassword)
+            {
+                await dialogService.DisplayAlertAsync(resourcesService.GetResource("ApplicationName"),
+                                                      "Passwords do not match.",
                                                       "OK");
                 return false;
             }

@@ -717,6 +717,8 @@ namespace TalviTix.Core.ViewModels
             }
             catch (Exception ex)
             {
+                // The number could not be checked, so its shipment key is no longer valid.
+                this.ValidateShipmentNumbers(control);
                 await dialogService.DisplayAlertAsync(resourcesService.GetResource("ApplicationName"), resourcesService.GetResource("UnknownErrorMessage"), "OK");
                 metricsService.TrackException(ex);
             }

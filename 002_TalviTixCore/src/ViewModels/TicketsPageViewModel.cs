@@ -303,8 +303,9 @@ namespace TalviTix.Core.ViewModels
 
         /// <summary>
         /// Refresh shows the pull indicator and restarts at page 1, load-more moves to the next
-        /// page, and a plain call keeps the current page except on the first load. Errors are
-        /// swallowed and the list is left as it was.
+        /// page, and a plain call restarts at page 1 too, as it replaces the whole list. Errors are
+        /// swallowed and the list is left as it was; a failed load-more keeps its page for the
+        /// next try.
         /// </summary>
         public async Task GetTickets(bool isLoadingMore = false, bool isRefreshing = false)
         {
@@ -320,13 +321,13 @@ namespace TalviTix.Core.ViewModels
                 }
 
                 // Example: with currentPage 2, a load-more asks for page 3, while a plain reload
-                // asks for page 2 again.
+                // or a refresh asks for page 1 again.
                 if (isLoadingMore || currentPage == 0)
                 {
                     currentPage++;
                 }
 
-                if (isRefreshing)
+                if (!isLoadingMore)
                 {
                     currentPage = 1;
                 }
@@ -335,6 +336,7 @@ namespace TalviTix.Core.ViewModels
 
                 if (response.Data == null)
                 {
+                    if (isLoadingMore) currentPage--;
                     return;
                 }
 
@@ -384,6 +386,7 @@ namespace TalviTix.Core.ViewModels
             }
             catch (Exception)
             {
+                if (isLoadingMore) currentPage--;
                 return;
             }
             finally
@@ -403,7 +406,7 @@ namespace TalviTix.Core.ViewModels
         }
 
         /// <summary>
-        /// Deletes only after the user confirms, then reloads the current page on success. Error
+        /// Deletes only after the user confirms, then reloads the list on success. Error
         /// responses go through MessageHelper, while exceptions show a generic alert and are
         /// tracked.
         /// </summary>

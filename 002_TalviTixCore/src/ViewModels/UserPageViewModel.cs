@@ -325,9 +325,9 @@ namespace TalviTix.Core.ViewModels
                     if (response.HttpResponse.IsSuccessStatusCode)
                     {
                         await _dialogService.DisplayAlertAsync(_resourcesService.GetResource("ApplicationName"), "Your account has been updated", "OK");
-                        // ClonedDriver becomes the shown Driver only after the server accepts the
-                        // change; a failed save leaves Driver as it was.
-                        Driver = ClonedDriver;
+                        // A copy of ClonedDriver becomes the shown Driver only after the server
+                        // accepts the change; a failed save leaves Driver as it was.
+                        Driver = ViewModelHelper.SetDriverInfo(driverRequest);
                         IsEditing = false;
                     }
                     else
@@ -405,7 +405,7 @@ namespace TalviTix.Core.ViewModels
                     if (response != null && response.HttpResponse.IsSuccessStatusCode)
                     {
                         await _dialogService.DisplayAlertAsync(_resourcesService.GetResource("ApplicationName"), "Your account has been updated", "OK");
-                        IsChangingPassword = true;
+                        IsChangingPassword = false;
                     }
                     else
                     {
@@ -793,8 +793,8 @@ namespace TalviTix.Core.ViewModels
 
         /// <summary>
         /// Collects every failing rule into one message and shows it once. With IsChangingPassword
-        /// set only the password fields on Driver are checked; otherwise only name, email and phone
-        /// on ClonedDriver.
+        /// set only the password fields on Driver and their confirmation are checked; otherwise
+        /// only name, email and phone on ClonedDriver.
         /// </summary>
         private async Task<bool> Validate()
         {
@@ -830,6 +830,12 @@ namespace TalviTix.Core.ViewModels
                 if (Driver.OldPassword == Driver.Password)
                 {
                     sb.AppendLine("- Old password and New password have to be different");
+                    hasError = true;
+                }
+
+                if (!string.Equals(Driver.Password ?? "", ConfirmPassword ?? ""))
+                {
+                    sb.AppendLine("- Passwords do not match");
                     hasError = true;
                 }
             }

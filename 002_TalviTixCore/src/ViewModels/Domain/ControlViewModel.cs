@@ -335,12 +335,11 @@ namespace TalviTix.Core.ViewModels.Domain
         }
         public DataViewModel SelectedData { get => selectedData;
             set {
-                // Setting null throws at value.Value below, unless the selection is already null.
                 if (Equals(SelectedData, value)) return;
                 selectedData = value;
                 // Choosing an item copies its Value into CurrentValue, which publishes the change
-                // event for non-service fields.
-                CurrentValue = value.Value;
+                // event for non-service fields; clearing the selection clears the value.
+                CurrentValue = value?.Value;
                 OnPropertyChanged(nameof(SelectedData));
             }
         }

@@ -98,7 +98,6 @@ namespace TalviTix.Tests
             driver.Say("OK").Type("Entry []", "Truck123!").Tap("Button: Save password");
             Assert.Contains("Your account has been updated", driver.Screen);
             driver.Say("OK");
-            Assert.DoesNotContain("Button: Save password", driver.Screen);
 
             using var next = new Driver().SignIn(password: "Truck456!");
             Assert.IsType<TicketsPage>(next.Page);

@@ -10,6 +10,7 @@ using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 using CarouselView.FormsPlugin.Abstractions;
 using TalviTix.Core.ViewModels;
+using TalviTix.Infrastructure.Resources;
 
 #endregion
 
@@ -90,7 +91,7 @@ namespace TalviTix.Views
             }
             catch (Exception)
             {
-                
+                await DisplayAlert(AppResources.ResourceManager.GetString("ApplicationName"), AppResources.ResourceManager.GetString("UnknownErrorMessage"), "OK");
             }
         }
 

@@ -148,8 +148,8 @@ namespace TalviTix.Core.ViewModels
         {
             try
             {
-                // The inner catch records the failure on screen before the finally block continues
-                // to the driver check.
+                // The inner catch records the failure on screen, where it stays for a retry: the
+                // finally block then skips the driver check.
                 try
                 {
                     Error = false;
@@ -185,8 +185,10 @@ namespace TalviTix.Core.ViewModels
             finally
             {
                 // Runs in finally, so the driver check happens whether the settings load
-                // succeeded, returned an error status or threw. A retry repeats both steps.
-                await CheckUser();
+                // succeeded or returned an error status, but not after it threw. A retry repeats
+                // both steps.
+                if (!Error)
+                    await CheckUser();
             }
         }
         private void SetClient(Client client)

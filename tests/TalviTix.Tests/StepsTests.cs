@@ -82,7 +82,7 @@ namespace TalviTix.Tests
             var outbound = steps.SelectedStep.StepDetail.Sections[0].Controls[1];
             var fuel = ViewModelHelper.FuelLevelSection;
             var reefer = ViewModelHelper.TrailerInfoPickUpSection.Controls.Single(c => c.Key == "refrigeratedPickUp");
-            Assert.True(steps.OutBountShipmentIsValid);
+            Assert.True(steps.OutBoundShipmentIsValid);
             Assert.Equal("0", fuel.Height);
 
             driver.Type("Entry [Shipment number]", "SH100", 1);
@@ -93,11 +93,11 @@ namespace TalviTix.Tests
             driver.Type("Entry [Shipment number]", "SH300", 1);
             Assert.Contains("Shipment is not ready to be picked up.", driver.Screen);
             driver.Say("OK");
-            Assert.True(steps.OutBountShipmentIsValid);
+            Assert.True(steps.OutBoundShipmentIsValid);
             Assert.Equal(("0", false, false), (fuel.Height, fuel.Controls[0].Required, outbound.ShowRequired));
 
             driver.Type("Entry [Shipment number]", "SH999", 1).Say("OK");
-            Assert.False(steps.OutBountShipmentIsValid);
+            Assert.False(steps.OutBoundShipmentIsValid);
             Assert.True(outbound.ShowRequired);
 
             driver.Type("Entry [Shipment number]", "", 1);
@@ -135,7 +135,7 @@ namespace TalviTix.Tests
             Assert.Same(controls[0], steps.FailedControl);
             Assert.Equal(new[] { true, true, true, false }, controls.Select(c => c.ShowRequired));
 
-            steps.OutBountShipmentIsValid = true;
+            steps.OutBoundShipmentIsValid = true;
             controls[1].CurrentValue = "True";
             controls[2].CurrentValue = "TR1";
             Assert.True(steps.Validate());

@@ -30,19 +30,19 @@ namespace TalviTix.Core.ViewModels
         readonly ISettingsRepository settingsRepository;
         readonly IDriverRepository driverRepository;
 
-        List<CallingCodeGroupViewModel> cf;
+        List<CallingCodeGroupViewModel> callingCodeGroups;
 
         public List<CallingCodeGroupViewModel> CallingCodeGroups
         {
-            get => cf;
+            get => callingCodeGroups;
             set
             {
-                if (Equals(cf, value))
+                if (Equals(callingCodeGroups, value))
                 {
                     return;
                 }
 
-                cf = value;
+                callingCodeGroups = value;
                 OnPropertyChanged();
             }
         }

@@ -56,7 +56,7 @@ namespace TalviTix.Core.ViewModels
 
         private bool inBoundShipmentIsValid;
 
-        private bool outBountShipmentIsValid;
+        private bool outBoundShipmentIsValid;
 
         private readonly string InBoundShipmentKey = "inboundShipment";
 
@@ -216,22 +216,22 @@ namespace TalviTix.Core.ViewModels
             }
         }
 
-        public bool OutBountShipmentIsValid
+        public bool OutBoundShipmentIsValid
         {
             get
             {
-                return this.outBountShipmentIsValid;
+                return this.outBoundShipmentIsValid;
             }
 
             set
             {
-                if (this.outBountShipmentIsValid == value)
+                if (this.outBoundShipmentIsValid == value)
                 {
                     return;
                 }
 
-                this.outBountShipmentIsValid = value;
-                this.OnPropertyChanged(nameof(this.OutBountShipmentIsValid));
+                this.outBoundShipmentIsValid = value;
+                this.OnPropertyChanged(nameof(this.OutBoundShipmentIsValid));
             }
         }
 
@@ -333,13 +333,13 @@ namespace TalviTix.Core.ViewModels
                             }
                             else if (control.Key.ToLower().Equals(this.OutBoundShipmentKey.ToLower()) && valid)
                             {
-                                if (!OutBountShipmentIsValid && FailedControl == null)
+                                if (!OutBoundShipmentIsValid && FailedControl == null)
                                 {
                                     this.FailedControl = control;
                                 }
 
-                                control.ShowRequired = !OutBountShipmentIsValid;
-                                valid = OutBountShipmentIsValid;
+                                control.ShowRequired = !OutBoundShipmentIsValid;
+                                valid = OutBoundShipmentIsValid;
 
                                 return;
                             }
@@ -561,11 +561,11 @@ namespace TalviTix.Core.ViewModels
             }
             else if (control.Key.ToLower().Equals(this.OutBoundShipmentKey.ToLower()))
             {
-                this.OutBountShipmentIsValid = isValid;
+                this.OutBoundShipmentIsValid = isValid;
             }
         }
 
-        private void SetFuelTankSectionVisibilty(bool isVisible)
+        private void SetFuelTankSectionVisibility(bool isVisible)
         {
             if (ViewModelHelper.FuelLevelSection != null)
             {
@@ -594,16 +594,16 @@ namespace TalviTix.Core.ViewModels
 
                 if (hasLiveLoad)
                 {
-                    this.SetFuelTankSectionVisibilty(true);
+                    this.SetFuelTankSectionVisibility(true);
                 }
                 else
                 {
-                    this.SetFuelTankSectionVisibilty(false);
+                    this.SetFuelTankSectionVisibility(false);
                 }
             }
             else
             {
-                this.SetFuelTankSectionVisibilty(false);
+                this.SetFuelTankSectionVisibility(false);
             }
         }
 
@@ -806,18 +806,18 @@ namespace TalviTix.Core.ViewModels
                             }
                         }
                     }
-                    foreach (var i in SelectedStep.StepDetail.Sections)
+                    foreach (var section in SelectedStep.StepDetail.Sections)
                     {
-                        if (i.Controls != null)
+                        if (section.Controls != null)
                         {
-                            foreach (var j in i.Controls)
+                            foreach (var control in section.Controls)
                             {
                                 // Shipment fields that already have a value are re-checked one at
                                 // a time, so the validity flags and dependent sections match the
                                 // saved answers when the step opens.
-                                if (j.Type == "text|service" && !string.IsNullOrEmpty(j.CurrentValue))
+                                if (control.Type == "text|service" && !string.IsNullOrEmpty(control.CurrentValue))
                                 {
-                                    await CheckTextService(j, false);
+                                    await CheckTextService(control, false);
                                 }
                             }
                         }

@@ -332,7 +332,7 @@ namespace TalviTix.Core.ViewModels
                     currentPage = 1;
                 }
 
-                var response = await ticketsRepository.GetDriverTickers(contextViewModel.Driver.DriverId, resourcesService.GetSetting("ClientId"), currentPage, filteredTypes, filteredStatus);
+                var response = await ticketsRepository.GetDriverTickets(contextViewModel.Driver.DriverId, resourcesService.GetSetting("ClientId"), currentPage, filteredTypes, filteredStatus);
 
                 if (response.Data == null)
                 {

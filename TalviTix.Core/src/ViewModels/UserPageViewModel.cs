@@ -598,7 +598,7 @@ namespace TalviTix.Core.ViewModels
         /// false without any alert of its own, so callers show the message and restore the previous
         /// avatar.
         /// </summary>
-        private async Task<bool> UpdateClientPhoto()
+        private async Task<bool> UpdateDriverPhoto()
         {
             try
             {
@@ -664,7 +664,7 @@ namespace TalviTix.Core.ViewModels
 
                             _image = file;
 
-                            if (await UpdateClientPhoto())
+                            if (await UpdateDriverPhoto())
                             {
                                 await _dialogService.DisplayAlertAsync(_resourcesService.GetResource("ApplicationName"), "Your avatar has been updated", "OK");
                             }
@@ -724,7 +724,7 @@ namespace TalviTix.Core.ViewModels
                                 // fails the saved previous value is put back below.
                                 Driver.Avatar = file.Path;
 
-                                if (await UpdateClientPhoto())
+                                if (await UpdateDriverPhoto())
                                 {
                                     await _dialogService.DisplayAlertAsync(_resourcesService.GetResource("ApplicationName"), "Your avatar has been updated", "OK");
                                 }
@@ -769,11 +769,11 @@ namespace TalviTix.Core.ViewModels
                 {
                     // The list is only used to find the current code here; the CallingCodesPage
                     // returns the user's choice through OnNavigatedTo.
-                    var CallingCodes = ViewModelHelper.SetCallingCodes(response.Data, _eventAggregator);
+                    var callingCodes = ViewModelHelper.SetCallingCodes(response.Data, _eventAggregator);
 
                     // Null when the driver's country code is not in the list; Save then leaves
                     // ClonedDriver.CountryCode as loaded.
-                    SelectedCallingCode = CallingCodes.FirstOrDefault(c => c.Code == ClonedDriver.CountryCode);
+                    SelectedCallingCode = callingCodes.FirstOrDefault(c => c.Code == ClonedDriver.CountryCode);
                 }
                 else
                 {

@@ -47,8 +47,8 @@ namespace TalviTix.Controls {
             // Cells are recycled by the list, so the previous ticket's actions must be removed
             // before adding new ones; without this, menus would accumulate across rebindings.
             ContextActions.Clear();
-            foreach (var items in menuItems) {
-                ContextActions.Add(items);
+            foreach (var menuItem in menuItems) {
+                ContextActions.Add(menuItem);
             }
         }               
         #endregion

@@ -273,19 +273,19 @@ namespace TalviTix.Services
                             }
                         }
 
-                        var httpResponse2 = new ResponseBase<Token>();
+                        var offlineResponse = new ResponseBase<Token>();
                         // Synthetic offline response: the 408 status only signals that no network
                         // was available, and no request was made.
-                        httpResponse2.HttpResponse = new HttpResponseMessage();
-                        httpResponse2.HttpResponse.StatusCode = HttpStatusCode.RequestTimeout;
-                        return httpResponse2;
+                        offlineResponse.HttpResponse = new HttpResponseMessage();
+                        offlineResponse.HttpResponse.StatusCode = HttpStatusCode.RequestTimeout;
+                        return offlineResponse;
                     }
-                    var httpResponse3 = new ResponseBase<Token>();
-                    httpResponse3.HttpResponse = new HttpResponseMessage();
+                    var cachedTokenResponse = new ResponseBase<Token>();
+                    cachedTokenResponse.HttpResponse = new HttpResponseMessage();
                     // Synthetic 200 carrying the cached token; no request is made.
-                    httpResponse3.HttpResponse.StatusCode = HttpStatusCode.OK;
-                    httpResponse3.Data = tokenData;
-                    return httpResponse3;
+                    cachedTokenResponse.HttpResponse.StatusCode = HttpStatusCode.OK;
+                    cachedTokenResponse.Data = tokenData;
+                    return cachedTokenResponse;
                 }
                 catch (Exception ex)
                 {

@@ -12,7 +12,7 @@ namespace TalviTix.Views
     public partial class SignUpPage : ContentPage
     {
         private Label FirstNameLabel, LastNameLabel, EmailLabel, PhoneNumberLabel, PasswordLabel, ConfirmPasswordLabel;
-        private BoxView BoxViewName, LastNameBoxView, EmailBoxView, PhoneBoxView, PasswordBoxView, ConfirmPasswordBoxView;
+        private BoxView FirstNameBoxView, LastNameBoxView, EmailBoxView, PhoneBoxView, PasswordBoxView, ConfirmPasswordBoxView;
         private Label MessageEmail, MessagePasswordVerification, MessageLowerCase, MessageUpperCase, MessageNumber,
                       MessageSpecialCharacter, MessageMinimumCharacters, MessagePassword;
         private Button SignUpButton, SignUpButtonDisable;
@@ -41,7 +41,7 @@ namespace TalviTix.Views
         void FirstName_TextChanged(object sender, TextChangedEventArgs e)
         {
             FirstName = e.NewTextValue;
-            MarkEmpty(FirstNameLabel, BoxViewName, FirstName);
+            MarkEmpty(FirstNameLabel, FirstNameBoxView, FirstName);
             ValidateFields();
         }
 
@@ -154,8 +154,8 @@ namespace TalviTix.Views
                 Style = GetResource<Style>("TitleSignUpLabelStyle")
             };
             var firstNameEntry = CreateEntry("Driver.FirstName", Keyboard.Text, FirstName_TextChanged);
-            BoxViewName = CreateLine();
-            formLayout.Children.Add(new StackLayout { Children = { FirstNameLabel, firstNameEntry, BoxViewName } });
+            FirstNameBoxView = CreateLine();
+            formLayout.Children.Add(new StackLayout { Children = { FirstNameLabel, firstNameEntry, FirstNameBoxView } });
 
             // Last name
             LastNameLabel = new Label

@@ -103,7 +103,7 @@ namespace TalviTix.Infrastructure.Repositories
         {
         }
 
-        public async Task<ResponseBase<Tickets>> GetDriverTickers(string driverId, string clientId, int page, string types, string status)
+        public async Task<ResponseBase<Tickets>> GetDriverTickets(string driverId, string clientId, int page, string types, string status)
         {
             var query = $"driverId={Uri.EscapeDataString(driverId)}&clientId={Uri.EscapeDataString(clientId)}&page={page}" +
                         $"&types={Uri.EscapeDataString(types ?? "")}&status={Uri.EscapeDataString(status ?? "")}";

@@ -34,7 +34,7 @@ namespace TalviTix.Infrastructure.Interfaces.Repositories
 
     public interface ITicketsRepository
     {
-        Task<ResponseBase<Tickets>> GetDriverTickers(string driverId, string clientId, int page, string types, string status);
+        Task<ResponseBase<Tickets>> GetDriverTickets(string driverId, string clientId, int page, string types, string status);
         Task<ResponseBase> CreateTicket(string ticketId, string clientId, string driverId);
         Task<ResponseBase> SaveStepControls(StepRequest stepRequest, string ticketId);
         Task<ResponseBase> Finish(string ticketId, string driverId);

@@ -145,7 +145,7 @@ namespace TalviTix.Core.ViewModels
                     {
                         // Expiry is stored in UTC, as RefreshToken compares it: Expires_in of 3600
                         // at 10:00 UTC gives 11:00 UTC. Changing the device clock shifts it.
-                        resourcesService.AddOrUpdateValue("ExpirationTime", DateTime.UtcNow.AddSeconds((double)response.Data.Expires_in));
+                        resourcesService.AddOrUpdateValue("ExpirationTime", DateTime.UtcNow.AddSeconds(response.Data.Expires_in));
                         // The token must be stored before GetDriverInfo, because the driver
                         // request may rely on it.
                         await secureStorageService.SetAsync(response.Data, "DriverToken");

@@ -271,7 +271,7 @@ namespace TalviTix.Core.ViewModels
                     var response = await securityRepository.GetToken(Driver.Email, Driver.Password);
                     if (response.HttpResponse.IsSuccessStatusCode)
                     {
-                        resourcesService.AddOrUpdateValue("ExpirationTime", DateTime.UtcNow.AddSeconds((double)response.Data.Expires_in));
+                        resourcesService.AddOrUpdateValue("ExpirationTime", DateTime.UtcNow.AddSeconds(response.Data.Expires_in));
                         await secureStorageService.SetAsync(response.Data, "DriverToken");
                         await GetDriverInfo(response.Data.DriverId);
                     }

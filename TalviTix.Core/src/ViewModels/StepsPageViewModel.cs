@@ -375,9 +375,7 @@ namespace TalviTix.Core.ViewModels
         /// </summary>
         public void CheckNextButtonVisibility()
         {
-            var isVisible = true;
-
-            this.IsNextButtonVisible = isVisible;
+            this.IsNextButtonVisible = true;
         }
 
         public async Task Finish()

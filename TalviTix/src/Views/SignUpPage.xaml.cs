@@ -374,7 +374,7 @@ namespace TalviTix.Views
             var extension = new TranslateExtension { Text = key };
             // ProvideValue gets a null service provider, so TranslateExtension must not rely on
             // one.
-            return (string)((IMarkupExtension)extension).ProvideValue(null);
+            return (string)extension.ProvideValue(null);
         }
 
         private static ExtendedEntry CreateEntry(string textPath, Keyboard keyboard, EventHandler<TextChangedEventArgs> textChanged)
